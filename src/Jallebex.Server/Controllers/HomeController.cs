@@ -1,0 +1,20 @@
+using Microsoft.AspNetCore.Mvc;
+using Jallebex.Server.Models;
+using System.Diagnostics;
+
+namespace Jallebex.Server.Controllers
+{
+    public class HomeController : Controller
+    {
+        public IActionResult Privacy()
+        {
+            return View();
+        }
+
+        [ResponseCache(Duration = 0, Location = ResponseCacheLocation.None, NoStore = true)]
+        public IActionResult Error()
+        {
+            return View(new ErrorViewModel { RequestId = Activity.Current?.Id ?? HttpContext.TraceIdentifier });
+        }
+    }
+}

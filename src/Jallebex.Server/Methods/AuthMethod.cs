@@ -1,0 +1,108 @@
+using Microsoft.AspNetCore.Authentication.Cookies;
+using System.Security.Claims;
+using Microsoft.AspNetCore.Authentication;
+using Microsoft.AspNetCore.Http;
+
+using System.Linq;
+
+namespace Jallebex.Server.Methods
+{
+    public class AuthMethod
+    {
+        #region Auth Attributes
+        public static CookieAuthenticationOptions get_CookieAuthenticationOptions()
+        {
+            var cookieAuth = new CookieAuthenticationOptions
+            {
+                ExpireTimeSpan = System.TimeSpan.FromMinutes(15),
+                SlidingExpiration = true,
+                Cookie = new CookieBuilder()
+                {
+                    HttpOnly = true,
+                    IsEssential = true,
+                    SecurePolicy = CookieSecurePolicy.Always,
+                    SameSite = SameSiteMode.Lax,
+                }
+            };
+            cookieAuth.Events.OnValidatePrincipal = async x =>
+            {
+                if (x.Principal.Identity.IsAuthenticated)
+                {
+                    var keys = x.Principal.FindFirst(ClaimTypes.Name)?.Value;
+                    var skey = x.HttpContext.Session;
+
+                    if (keys == null && skey.IsAvailable)
+                    {
+                        await skey.LoadAsync();
+                        skey.Clear();
+                        x.RejectPrincipal();
+                        await skey.CommitAsync();
+                        await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+                        x.HttpContext.Response.Redirect("/admin/login");
+                        return;
+                    }
+                    else
+                    {
+                        var csession = skey.TryGetValue(skey.Id, out byte[] token1) ? System.Text.Encoding.UTF8.GetString(token1) : null;
+                        if (keys == null && csession != null)
+                        {
+                            return;
+                        }
+
+                        if (skey.TryGetValue(skey.Id, out byte[] token))
+                        {
+                            var sessionToken = System.Text.Encoding.UTF8.GetString(token);
+                            if (sessionToken != keys)
+                            {
+                                x.RejectPrincipal();
+                                await skey.CommitAsync();
+                                await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+                                x.HttpContext.Response.Redirect("/admin/login");
+                            }
+                        }
+
+                        else
+                        {
+                            x.RejectPrincipal();
+                            await skey.CommitAsync();
+                            await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
+                            x.HttpContext.Response.Redirect("/admin/login");
+                        }
+                    }
+                }
+            };
+            return cookieAuth;
+        }
+        #endregion
+
+        #region Claims Attributes
+        public static ClaimsIdentity get_claimsIdentityAsync(string UserName, string UserId, params string[] RolesName)
+        {
+            var claims = new[] {
+                        new Claim(ClaimTypes.Name,UserName.ToString()),
+                        new Claim(ClaimTypes.UserData, UserId, ClaimValueTypes.String),
+                        new Claim(ClaimsIdentity.DefaultRoleClaimType, RolesName.FirstOrDefault())
+                    };
+            var Identity = new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme);
+            return Identity;
+        }
+        #endregion
+
+        #region Auth Properties
+        public static AuthenticationProperties get_authProperties(bool ispersist)
+        {
+            var isPersist = ispersist;
+
+            var auth = new AuthenticationProperties
+            {
+                AllowRefresh = true,
+                ExpiresUtc = System.DateTimeOffset.UtcNow.AddMinutes(15),
+                IsPersistent = isPersist,
+                RedirectUri = "/admin/login"
+            };
+            return auth;
+        }
+        #endregion
+
+    }
+}
