@@ -53,6 +53,7 @@ namespace Jallebex.Server
                 });
 
             services.AddHttpContextAccessor();
+            services.AddSession();
             services.AddBlazoredSessionStorage(config => config.JsonSerializerOptions.WriteIndented = true);
 
             services.AddServerSideBlazor();
@@ -65,6 +66,8 @@ namespace Jallebex.Server
 
         public void Configure(IApplicationBuilder app, IWebHostEnvironment env)
         {
+            using var adminContext = new Data.JallebexAdminContext();
+            adminContext.Database.EnsureCreated();
 
             if (!env.IsDevelopment())
             {
@@ -82,6 +85,8 @@ namespace Jallebex.Server
                         });
             app.UseCookiePolicy();
             app.UseRouting();
+            app.UseAuthorization();
+            app.UseSession();
             app.Use(async (context, next) =>
            {
                var culture = context.Request.Cookies[CookieRequestCultureProvider.DefaultCookieName];

@@ -63,7 +63,7 @@ namespace Jallebex.Server.Controllers
                             var jsoncontent = new UserLogin { UserAccId = useracc.UserCredentials.AccountId, UserRoles = useracc.UserCredentials.UserRole.RoleName.ToString(), UserName = username };
 
                             await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(ClaimsPrincipal), AuthMethod.get_authProperties(ispersist: rememberme == "on" ? true : false));
-                            Response.Headers.Add("Set-Cookie", $"AuthToken={jsoncontent.Sha256Hash()};path=/;secure;SameSite=Lax");
+                            Response.Headers.Append("Set-Cookie", $"AuthToken={jsoncontent.Sha256Hash()};path=/;secure;SameSite=Lax");
                             return Redirect("/admin/login");
                         }
                         else
@@ -94,8 +94,7 @@ namespace Jallebex.Server.Controllers
 
                 HttpContext.Response.Redirect("/admin/login");
 
-                Response.Headers.Remove("Set-Cookie");
-                Response.Headers.Add("Set-Cookie", $"AuthToken=;path=/;HttpOnly=False;Expires={System.DateTime.Now:R};Secure;SameSite=Lax");
+                Response.Headers.Append("Set-Cookie", $"AuthToken=;path=/;HttpOnly=False;Expires={System.DateTime.Now:R};Secure;SameSite=Lax");
                 HttpContext.Session.Clear();
                 await HttpContext.Session.CommitAsync();
                 throw new OperationCanceledException { };
@@ -111,7 +110,7 @@ namespace Jallebex.Server.Controllers
         {
             await HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
             HttpContext.Response.Redirect("/login");
-            throw new OperationCanceledException { };
+            return new EmptyResult();
         }
 
     }

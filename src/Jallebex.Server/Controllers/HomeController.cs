@@ -4,6 +4,7 @@ using System.Diagnostics;
 
 namespace Jallebex.Server.Controllers
 {
+    [Route("[action]")]
     public class HomeController : Controller
     {
         public IActionResult Privacy()

@@ -1,0 +1,6 @@
+namespace Jallebex.Client.Data.Requests
+{
+    public class CommonService
+    {
+    }
+}

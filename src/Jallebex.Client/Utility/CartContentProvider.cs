@@ -1,0 +1,6 @@
+namespace Jallebex.Client.Utility
+{
+    public class CartContentProvider
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using Microsoft.EntityFrameworkCore;
+
+namespace Jallebex.Data
+{
+    public class JallebexDataContext : DbContext
+    {
+    }
+}
