@@ -14,13 +14,12 @@ namespace Jallebex.Data
             context = _context;
         }
 
-        // AES under a key and IV derived from aesKey: the same input and key always give the same output.
+        // A one-way, slow hash (PBKDF2-SHA256) salted with aesKey (the user's name and a site key):
+        // the same input and key always give the same output, so callers compare it with the stored one.
         public Task<string> PasswordEncYT(string inputString, string aesKey)
         {
-            using var aes = Aes.Create();
-            aes.Key = SHA256.HashData(Encoding.UTF8.GetBytes(aesKey));
-            var encrypted = aes.EncryptCbc(Encoding.UTF8.GetBytes(inputString), MD5.HashData(Encoding.UTF8.GetBytes(aesKey)));
-            return Task.FromResult(Convert.ToBase64String(encrypted));
+            var hash = Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(inputString), Encoding.UTF8.GetBytes(aesKey), 600000, HashAlgorithmName.SHA256, 32);
+            return Task.FromResult(Convert.ToBase64String(hash));
         }
 
         public void Dispose()

@@ -23,6 +23,12 @@ namespace Jallebex.Server
     public class Startup
     {
         public IConfiguration Configuration { get; }
+        public IWebHostEnvironment Environment { get; }
+
+        public Startup(IWebHostEnvironment env)
+        {
+            Environment = env;
+        }
 
         public void ConfigureServices(IServiceCollection services)
         {
@@ -32,6 +38,7 @@ namespace Jallebex.Server
                     options.LoginPath = "/admin/login";
                     options.ExpireTimeSpan = System.TimeSpan.FromDays(30);
                     options.SlidingExpiration = true;
+                    options.Events = Methods.AuthMethod.get_CookieAuthenticationOptions().Events;
                 });
             services.Configure<CookiePolicyOptions>(options =>
             {
@@ -39,7 +46,7 @@ namespace Jallebex.Server
             });
             services.Configure<CircuitOptions>(options =>
             {
-                options.DetailedErrors = true;
+                options.DetailedErrors = Environment.IsDevelopment();
             });
 
             services.AddLocalization();
@@ -57,7 +64,7 @@ namespace Jallebex.Server
             services.AddBlazoredSessionStorage(config => config.JsonSerializerOptions.WriteIndented = true);
 
             services.AddServerSideBlazor();
-            services.AddSignalR(o => o.EnableDetailedErrors = true);
+            services.AddSignalR(o => o.EnableDetailedErrors = Environment.IsDevelopment());
             services.AddHttpClient();
             services.AddScoped<UserService>();
             services.AddScoped<CommonService>();
@@ -74,6 +81,7 @@ namespace Jallebex.Server
                 app.UseExceptionHandler("/Error");
                 app.UseHsts();
             }
+            app.UseSession();
             app.UseAuthentication();
             app.UseHttpsRedirection();
             app.UseStaticFiles();
@@ -86,7 +94,6 @@ namespace Jallebex.Server
             app.UseCookiePolicy();
             app.UseRouting();
             app.UseAuthorization();
-            app.UseSession();
             app.Use(async (context, next) =>
            {
                var culture = context.Request.Cookies[CookieRequestCultureProvider.DefaultCookieName];

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Jallebex.Common.Constants;
+using Jallebex.Data;
 using Xunit;
 
 namespace Jallebex.Server.Tests
@@ -58,6 +59,11 @@ namespace Jallebex.Server.Tests
             // The session holds the sign-in: without the sign-in cookie, that session may not sign in again.
             cookies.GetCookies(server.BaseAddress)[".AspNetCore.Cookies"].Expired = true;
             Assert.Contains($"Session:{ResponseMessages.AlreadyLoggedin}", await (await SignIn(client, "admin", "jallebex")).Content.ReadAsStringAsync());
+
+            // Passwords are stored hashed, not encrypted: the stored form does not grow with the password.
+            using var utilities = new JallebexDataUtilities(_context: null);
+            Assert.Equal((await utilities.PasswordEncYT("jallebex", $"admin{Definables.PasswordKey}")).Length,
+                (await utilities.PasswordEncYT("a password much longer than the first", $"admin{Definables.PasswordKey}")).Length);
         }
 
         [Fact]
@@ -68,6 +74,13 @@ namespace Jallebex.Server.Tests
             Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/admin")).StatusCode);
 
             Assert.Equal("/admin/login", (await client.GetAsync("/admin/logout")).Headers.Location.OriginalString);
+            Assert.Contains("/admin/login", (await client.GetAsync("/admin")).Headers.Location.OriginalString);
+
+            // The sign-in also ends with its session, though the sign-in cookie is still valid.
+            var cookies = new CookieContainer();
+            client = server.Client(cookies);
+            await SignIn(client, "admin", "jallebex");
+            cookies.GetCookies(server.BaseAddress)[".AspNetCore.Session"].Expired = true;
             Assert.Contains("/admin/login", (await client.GetAsync("/admin")).Headers.Location.OriginalString);
         }
 

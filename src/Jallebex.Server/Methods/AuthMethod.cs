@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Http;
 
 using System.Linq;
+using Jallebex.Common.Constants;
 
 namespace Jallebex.Server.Methods
 {
@@ -52,7 +53,7 @@ namespace Jallebex.Server.Methods
                         if (skey.TryGetValue(skey.Id, out byte[] token))
                         {
                             var sessionToken = System.Text.Encoding.UTF8.GetString(token);
-                            if (sessionToken != keys)
+                            if (sessionToken != $"{keys}{Definables.SessionKey}")
                             {
                                 x.RejectPrincipal();
                                 await skey.CommitAsync();
