@@ -38,7 +38,7 @@ namespace Jallebex.Server
                     options.LoginPath = "/admin/login";
                     options.ExpireTimeSpan = System.TimeSpan.FromDays(30);
                     options.SlidingExpiration = true;
-                    options.Events = Methods.AuthMethod.get_CookieAuthenticationOptions().Events;
+                    options.Events = Methods.AuthMethod.GetCookieAuthenticationOptions().Events;
                 });
             services.Configure<CookiePolicyOptions>(options =>
             {

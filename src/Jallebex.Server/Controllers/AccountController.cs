@@ -57,12 +57,11 @@ namespace Jallebex.Server.Controllers
                             }
                             HttpContext.Session.SetString(HttpContext.Session.Id, $"{username}{Definables.SessionKey}");
 
-                            var cookieAuth = AuthMethod.get_CookieAuthenticationOptions();
-                            var ClaimsPrincipal = AuthMethod.get_claimsIdentityAsync(UserName: username, UserId: useracc.UserCredentials.AccountId.ToString(), useracc.UserCredentials.UserRole.RoleName);
+                            var ClaimsPrincipal = AuthMethod.GetClaimsIdentity(UserName: username, UserId: useracc.UserCredentials.AccountId.ToString(), useracc.UserCredentials.UserRole.RoleName);
 
                             var jsoncontent = new UserLogin { UserAccId = useracc.UserCredentials.AccountId, UserRoles = useracc.UserCredentials.UserRole.RoleName.ToString(), UserName = username };
 
-                            await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(ClaimsPrincipal), AuthMethod.get_authProperties(ispersist: rememberme == "on" ? true : false));
+                            await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(ClaimsPrincipal), AuthMethod.GetAuthProperties(isPersistent: rememberme == "on"));
                             Response.Headers.Append("Set-Cookie", $"AuthToken={jsoncontent.Sha256Hash()};path=/;secure;SameSite=Lax");
                             return Redirect("/admin/login");
                         }

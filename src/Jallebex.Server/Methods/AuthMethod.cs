@@ -11,7 +11,7 @@ namespace Jallebex.Server.Methods
     public class AuthMethod
     {
         #region Auth Attributes
-        public static CookieAuthenticationOptions get_CookieAuthenticationOptions()
+        public static CookieAuthenticationOptions GetCookieAuthenticationOptions()
         {
             var cookieAuth = new CookieAuthenticationOptions
             {
@@ -77,28 +77,25 @@ namespace Jallebex.Server.Methods
         #endregion
 
         #region Claims Attributes
-        public static ClaimsIdentity get_claimsIdentityAsync(string UserName, string UserId, params string[] RolesName)
+        public static ClaimsIdentity GetClaimsIdentity(string UserName, string UserId, params string[] RolesName)
         {
             var claims = new[] {
-                        new Claim(ClaimTypes.Name,UserName.ToString()),
+                        new Claim(ClaimTypes.Name,UserName),
                         new Claim(ClaimTypes.UserData, UserId, ClaimValueTypes.String),
                         new Claim(ClaimsIdentity.DefaultRoleClaimType, RolesName.FirstOrDefault())
                     };
-            var Identity = new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme);
-            return Identity;
+            return new ClaimsIdentity(claims, CookieAuthenticationDefaults.AuthenticationScheme);
         }
         #endregion
 
         #region Auth Properties
-        public static AuthenticationProperties get_authProperties(bool ispersist)
+        public static AuthenticationProperties GetAuthProperties(bool isPersistent)
         {
-            var isPersist = ispersist;
-
             var auth = new AuthenticationProperties
             {
                 AllowRefresh = true,
                 ExpiresUtc = System.DateTimeOffset.UtcNow.AddMinutes(15),
-                IsPersistent = isPersist,
+                IsPersistent = isPersistent,
                 RedirectUri = "/admin/login"
             };
             return auth;
