@@ -19,14 +19,14 @@ namespace Jallebex.Data
             modelBuilder.Entity<Account>().HasOne(a => a.UserCredentials).WithOne().HasForeignKey<UserCredentials>(c => c.AccountId);
 
             // The first admin: sign in as "admin" with the password "jallebex".
-            using var utilities = new JallebexDataUtilities(_context: null);
+            using var utilities = new JallebexDataUtilities(context: null);
             modelBuilder.Entity<UserRole>().HasData(new UserRole { Id = 1, RoleName = "Admin" });
             modelBuilder.Entity<Account>().HasData(new Account { Id = 1, UserName = "admin" });
             modelBuilder.Entity<UserCredentials>().HasData(new UserCredentials
             {
                 AccountId = 1,
                 UserRoleId = 1,
-                UserPassword = utilities.PasswordEncYT(inputString: "jallebex", aesKey: $"admin{Definables.PasswordKey}").Result
+                UserPassword = utilities.HashPassword(inputString: "jallebex", salt: $"admin{Definables.PasswordKey}").Result
             });
         }
     }

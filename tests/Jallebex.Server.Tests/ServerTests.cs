@@ -61,9 +61,9 @@ namespace Jallebex.Server.Tests
             Assert.Contains($"Session:{ResponseMessages.AlreadyLoggedin}", await (await SignIn(client, "admin", "jallebex")).Content.ReadAsStringAsync());
 
             // Passwords are stored hashed, not encrypted: the stored form does not grow with the password.
-            using var utilities = new JallebexDataUtilities(_context: null);
-            Assert.Equal((await utilities.PasswordEncYT("jallebex", $"admin{Definables.PasswordKey}")).Length,
-                (await utilities.PasswordEncYT("a password much longer than the first", $"admin{Definables.PasswordKey}")).Length);
+            using var utilities = new JallebexDataUtilities(context: null);
+            Assert.Equal((await utilities.HashPassword("jallebex", $"admin{Definables.PasswordKey}")).Length,
+                (await utilities.HashPassword("a password much longer than the first", $"admin{Definables.PasswordKey}")).Length);
         }
 
         [Fact]

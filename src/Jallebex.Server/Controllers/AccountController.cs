@@ -45,9 +45,9 @@ namespace Jallebex.Server.Controllers
                     var useracc = await createContext.Accounts.Where(w => w.UserName == username).Include(i => i.UserCredentials).Include(i => i.UserCredentials.UserRole).FirstOrDefaultAsync();
                     if (useracc != null)
                     {
-                        using var _CommonData = new Data.JallebexDataUtilities(_context: new Data.JallebexDataContext());
-                        var hashPass = useracc.UserCredentials.UserPassword == await _CommonData.PasswordEncYT(inputString: password, aesKey: $"{username}{Definables.PasswordKey}") ? true : false;
-                        if (hashPass)
+                        using var dataUtilities = new Data.JallebexDataUtilities(context: new Data.JallebexDataContext());
+                        var isPasswordValid = useracc.UserCredentials.UserPassword == await dataUtilities.HashPassword(inputString: password, salt: $"{username}{Definables.PasswordKey}");
+                        if (isPasswordValid)
                         {
                             var issession = HttpContext.Session.TryGetValue(HttpContext.Session.Id, out byte[] key) ? System.Text.Encoding.UTF8.GetString(key) : null;
                             if (issession != null)
@@ -57,11 +57,11 @@ namespace Jallebex.Server.Controllers
                             }
                             HttpContext.Session.SetString(HttpContext.Session.Id, $"{username}{Definables.SessionKey}");
 
-                            var ClaimsPrincipal = AuthMethod.GetClaimsIdentity(UserName: username, UserId: useracc.UserCredentials.AccountId.ToString(), useracc.UserCredentials.UserRole.RoleName);
+                            var claimsIdentity = AuthMethod.GetClaimsIdentity(UserName: username, UserId: useracc.UserCredentials.AccountId.ToString(), useracc.UserCredentials.UserRole.RoleName);
 
-                            var jsoncontent = new UserLogin { UserAccId = useracc.UserCredentials.AccountId, UserRoles = useracc.UserCredentials.UserRole.RoleName.ToString(), UserName = username };
+                            var jsoncontent = new UserLogin { UserAccId = useracc.UserCredentials.AccountId, UserRoles = useracc.UserCredentials.UserRole.RoleName, UserName = username };
 
-                            await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(ClaimsPrincipal), AuthMethod.GetAuthProperties(isPersistent: rememberme == "on"));
+                            await HttpContext.SignInAsync(CookieAuthenticationDefaults.AuthenticationScheme, new ClaimsPrincipal(claimsIdentity), AuthMethod.GetAuthProperties(isPersistent: rememberme == "on"));
                             Response.Headers.Append("Set-Cookie", $"AuthToken={jsoncontent.Sha256Hash()};path=/;secure;SameSite=Lax");
                             return Redirect("/admin/login");
                         }
