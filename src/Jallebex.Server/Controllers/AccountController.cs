@@ -49,8 +49,8 @@ namespace Jallebex.Server.Controllers
                         var isPasswordValid = useracc.UserCredentials.UserPassword == await dataUtilities.HashPassword(inputString: password, salt: $"{username}{Definables.PasswordKey}");
                         if (isPasswordValid)
                         {
-                            var issession = HttpContext.Session.TryGetValue(HttpContext.Session.Id, out byte[] key) ? System.Text.Encoding.UTF8.GetString(key) : null;
-                            if (issession != null)
+                            var sessionValue = HttpContext.Session.TryGetValue(HttpContext.Session.Id, out byte[] key) ? System.Text.Encoding.UTF8.GetString(key) : null;
+                            if (sessionValue != null)
                             {
                                 ViewData["AccessError"] = $"Session:{ ResponseMessages.AlreadyLoggedin}";
                                 return View();

@@ -29,34 +29,34 @@ namespace Jallebex.Server.Methods
             {
                 if (x.Principal.Identity.IsAuthenticated)
                 {
-                    var keys = x.Principal.FindFirst(ClaimTypes.Name)?.Value;
-                    var skey = x.HttpContext.Session;
+                    var userName = x.Principal.FindFirst(ClaimTypes.Name)?.Value;
+                    var session = x.HttpContext.Session;
 
-                    if (keys == null && skey.IsAvailable)
+                    if (userName == null && session.IsAvailable)
                     {
-                        await skey.LoadAsync();
-                        skey.Clear();
+                        await session.LoadAsync();
+                        session.Clear();
                         x.RejectPrincipal();
-                        await skey.CommitAsync();
+                        await session.CommitAsync();
                         await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
                         x.HttpContext.Response.Redirect("/admin/login");
                         return;
                     }
                     else
                     {
-                        var csession = skey.TryGetValue(skey.Id, out byte[] token1) ? System.Text.Encoding.UTF8.GetString(token1) : null;
-                        if (keys == null && csession != null)
+                        var csession = session.TryGetValue(session.Id, out byte[] token1) ? System.Text.Encoding.UTF8.GetString(token1) : null;
+                        if (userName == null && csession != null)
                         {
                             return;
                         }
 
-                        if (skey.TryGetValue(skey.Id, out byte[] token))
+                        if (session.TryGetValue(session.Id, out byte[] token))
                         {
                             var sessionToken = System.Text.Encoding.UTF8.GetString(token);
-                            if (sessionToken != $"{keys}{Definables.SessionKey}")
+                            if (sessionToken != $"{userName}{Definables.SessionKey}")
                             {
                                 x.RejectPrincipal();
-                                await skey.CommitAsync();
+                                await session.CommitAsync();
                                 await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
                                 x.HttpContext.Response.Redirect("/admin/login");
                             }
@@ -65,7 +65,7 @@ namespace Jallebex.Server.Methods
                         else
                         {
                             x.RejectPrincipal();
-                            await skey.CommitAsync();
+                            await session.CommitAsync();
                             await x.HttpContext.SignOutAsync(CookieAuthenticationDefaults.AuthenticationScheme);
                             x.HttpContext.Response.Redirect("/admin/login");
                         }
